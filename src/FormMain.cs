@@ -44,6 +44,7 @@ namespace WAMTest1
         private bool m_GameLive = false;
         private bool m_DrawingPaused = false;
         private bool m_ScoreRecorded = false;
+        private bool m_CloseAfterLoop = false;
         private double m_CurrentTime = 0;
         private double m_GameStopTime = 0;
         private ArrayList m_HighScores = new ArrayList();
@@ -135,11 +136,11 @@ namespace WAMTest1
 
         /// <summary>
         /// Restarts drawing on focus return only when no game is live, so a paused game stays
-        /// paused until the player resumes it.
+        /// paused until the player resumes it; nor when a close waits for the loop to stop.
         /// </summary>
         void ResumeDrawing()
         {
-            if (!m_GameLive)
+            if (!m_GameLive && !m_CloseAfterLoop)
             {
                 m_DrawingPaused = false;
                 m_StopWatch.Start();
@@ -434,7 +435,7 @@ namespace WAMTest1
                         if (result == DialogResult.OK)
                         {
                             SaveHighScores(true);
-                            this.Dispose();
+                            this.Close();
                         }
                         break;
 
@@ -621,6 +622,10 @@ namespace WAMTest1
             }
             m_StopWatch.Stop();
 
+            if (m_CloseAfterLoop)
+            {
+                Close();
+            }
         }
 
         private void menuItem1_Click_1(object sender, EventArgs e)
@@ -666,6 +671,9 @@ namespace WAMTest1
             // Stops the frame loop before the scores are saved.
             m_DrawingPaused = true;
             SaveHighScores(true);
+            // m_FPS_Sw runs only inside a frame. A close taken there would leave the quit that ends
+            // Application.Run to the frame's DoEvents, so the loop closes the form once it stops.
+            e.Cancel = m_CloseAfterLoop = m_FPS_Sw.IsRunning;
         }
 
         private void FormMain_LostFocus(object sender, EventArgs e)

@@ -215,6 +215,54 @@ namespace WhackAMonty.Tests
             Assert.Contains("Version: " + typeof(FormMain).Assembly.GetName().Version, box[1]);
         }
 
+        [Theory]
+        [InlineData(DialogResult.OK)]
+        [InlineData(DialogResult.Cancel)]
+        public void XAsksAndOnOkSavesAndCloses(DialogResult answer)
+        {
+            FormMain form = Drive.Open(null);
+            Drive.Click(form, "menuItem1");
+            string[] box = null;
+            bool loopStopping = false;
+            Drive.RunFrames(form, 200, () =>
+            {
+                Drive.Set(form, "m_ScoreValue", 4);
+                box = Drive.TapAndAnswer(form, 235, 258, answer);
+                loopStopping = (bool)Drive.Get(form, "m_DrawingPaused");
+            });
+            Assert.Equal("Are you sure you want to Exit?", box[1]);
+            Assert.Equal(answer == DialogResult.OK, loopStopping);
+            Assert.Equal(answer == DialogResult.OK, form.IsDisposed);
+            Assert.Equal(answer == DialogResult.OK, File.Exists(Drive.ScoreFile));
+            if (answer == DialogResult.OK)
+            {
+                Assert.Equal("4", File.ReadAllLines(Drive.ScoreFile)[0]);
+            }
+            else
+            {
+                Assert.Equal("Pause Game", Drive.Menu(form, "menuItem1"));
+            }
+        }
+
+        [Fact]
+        public void ClosingInsideAFrameWaitsForTheLoopThenSavesAndCloses()
+        {
+            FormMain form = Drive.Open(null);
+            bool closedInFrame = true;
+            bool loopStopping = false;
+            Drive.RunFrames(form, 200, () =>
+            {
+                form.Close();
+                closedInFrame = form.IsDisposed;
+                Drive.Call(form, "FormMain_GotFocus", form, EventArgs.Empty);
+                loopStopping = (bool)Drive.Get(form, "m_DrawingPaused");
+            });
+            Assert.False(closedInFrame);
+            Assert.True(loopStopping);
+            Assert.True(form.IsDisposed);
+            Assert.True(File.Exists(Drive.ScoreFile));
+        }
+
         [Fact]
         public void LosingFocusPausesALiveGameAndOtherwiseDrawingGoesOnWhenItReturns()
         {
