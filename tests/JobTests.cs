@@ -282,5 +282,25 @@ namespace WhackAMonty.Tests
             Assert.True(Drive.Shown(form, Label.Paused));
             Assert.False(timer1.Enabled);
         }
+
+        [Fact]
+        public void PlayHandsTheClipToPlaySoundUnlessSoundIsOff()
+        {
+            string output = Path.Combine(Path.GetTempPath(), "wam-sound-out.wav");
+            File.Delete(output);
+            Environment.SetEnvironmentVariable("WAM_SOUND_OUT", output);
+            var clip = new MemoryStream();
+            var w = new BinaryWriter(clip);
+            w.Write("RIFF".ToCharArray()); w.Write(40); w.Write("WAVEfmt ".ToCharArray()); w.Write(16);
+            w.Write((short)1); w.Write((short)1); w.Write(8000); w.Write(8000); w.Write((short)1); w.Write((short)8);
+            w.Write("data".ToCharArray()); w.Write(4); w.Write(new byte[] { 1, 2, 3, 4 });
+
+            Sound.Enabled = false;
+            new Sound(new MemoryStream(clip.ToArray())).Play();
+            Assert.False(File.Exists(output));
+            Sound.Enabled = true;
+            new Sound(new MemoryStream(clip.ToArray())).Play();
+            Assert.Equal(clip.ToArray(), File.ReadAllBytes(output));
+        }
     }
 }
