@@ -611,6 +611,7 @@ namespace WAMTest1
                 // wait.
                 if (sleepTime > 0)
                 {
+                    m_FPS_Sw.Reset();
                     m_FPS_Sw.Start();
                     do
                     {

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Stopwatch = System.Diagnostics.Stopwatch;
 using System.Windows.Forms;
 using WAMTest1;
 using Xunit;
@@ -47,7 +48,12 @@ namespace WhackAMonty.Tests
             Drive.Click(form, "menuItem1");
             Assert.Equal("Pause Game", Drive.Menu(form, "menuItem1"));
 
-            Drive.RunFrames(form, 300);
+            // The frame loop waits out each 40 ms frame and times it as long as it lasted.
+            long frameSoFar = 0;
+            var restOfFrame = new Stopwatch();
+            Drive.RunFrames(form, 300, () => { frameSoFar = ((Stopwatch)Drive.Get(form, "m_FPS_Sw")).ElapsedTicks; restOfFrame.Start(); });
+            restOfFrame.Stop();
+            Assert.InRange(FormMain.m_CurrentFrameTime, Stopwatch.Frequency / 25, frameSoFar + restOfFrame.ElapsedTicks);
             Assert.Equal("3", Drive.Label(form, Label.CountDownTime).MessageString);
             Drive.RunFrames(form, 3000);
             Assert.Equal("Start", Drive.Label(form, Label.CountDownStart).MessageString);
