@@ -69,6 +69,7 @@ namespace WAMTest1
             m_LuigiCount = 0;
             m_ActiveLuigis = 0;
             m_ScoreRecorded = false;
+            m_GameStopTime = 0;
             menuItem1.Text = "Pause Game";
             menuItem2.Text = "Quit Game";
 
