@@ -40,6 +40,10 @@ namespace WAMTest1
     /// </summary>
     private  byte[] soundBytes;
     /// <summary>
+    /// Pins soundBytes, so the garbage collector cannot move it while an asynchronous play reads it.
+    /// </summary>
+    private  GCHandle soundHandle;
+    /// <summary>
     /// Global switch shared by every Sound instance; when false, Play does nothing.
     /// </summary>
     public static bool Enabled = true;
@@ -50,6 +54,15 @@ namespace WAMTest1
         // The whole stream is copied up front, so the stream can be closed after construction.
         soundBytes = new byte[soundStream.Length];
         soundStream.Read(soundBytes, 0, (int) soundStream.Length);
+        soundHandle = GCHandle.Alloc(soundBytes, GCHandleType.Pinned);
+    }
+
+    ~Sound()
+    {
+        if (soundHandle.IsAllocated)
+        {
+            soundHandle.Free();
+        }
     }
 
     /// <summary>
