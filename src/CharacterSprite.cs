@@ -142,14 +142,14 @@ namespace WAMTest1
                 Y += m_ySpeed * ((1000f / FormMain.CurrentFrameRate) / DesiredFrameInterval);
                 // Visible height is how far Y has risen above StartY, rounded to whole pixels. For
                 // example, StartY 100 and Y 87.6 give a height of 100 - 88 = 12.
-                displayHeight = StartY - int.Parse(Math.Round(Y).ToString());
+                displayHeight = StartY - (int)Math.Round(Y);
                 SpriteRect.Height = displayHeight;
                 Height = displayHeight;
             }
             else
             {
                 Y -= m_ySpeed * ((1000f / FormMain.CurrentFrameRate) / DesiredFrameInterval);
-                displayHeight = StartY - int.Parse(Math.Round(Y).ToString());
+                displayHeight = StartY - (int)Math.Round(Y);
                 SpriteRect.Height = displayHeight;
                 Height = displayHeight;
             }

@@ -449,7 +449,7 @@ namespace WAMTest1
             if (m_StopWatch.IsRunning)
             {
                 // Seconds since the stopwatch was last reset; it is not advanced while paused.
-                m_CurrentTime = (double)m_StopWatch.ElapsedTicks / (double)Stopwatch.Frequency;
+                m_CurrentTime = (double)m_StopWatch.ElapsedTicks / Stopwatch.Frequency;
 
                 if (!m_DrawingPaused)
                 {

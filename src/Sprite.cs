@@ -40,7 +40,7 @@ namespace WAMTest1
                 m_X = value;
                 // Rounds the float position to the nearest pixel. Example: 4.5 becomes 4, because
                 // Math.Round rounds to even.
-                SpriteRect.X = int.Parse(Math.Round((double)m_X).ToString());
+                SpriteRect.X = (int)Math.Round(m_X);
             }
         }
         public float Y
@@ -52,7 +52,7 @@ namespace WAMTest1
             set
             {
                 m_Y = value;
-                SpriteRect.Y = int.Parse(Math.Round((double)m_Y).ToString());
+                SpriteRect.Y = (int)Math.Round(m_Y);
             }
         }
 

@@ -47,7 +47,7 @@ namespace WAMTest1
             {
                 m_X = value;
                 // Rounds to the nearest pixel. Example: 12.6 becomes 13.
-                TextRect.X = int.Parse(Math.Round((double)m_X).ToString());
+                TextRect.X = (int)Math.Round(m_X);
             }
         }
 
@@ -60,7 +60,7 @@ namespace WAMTest1
             set
             {
                 m_Y = value;
-                TextRect.Y = int.Parse(Math.Round((double)m_Y).ToString());
+                TextRect.Y = (int)Math.Round(m_Y);
             }
         }
 
