@@ -71,8 +71,8 @@ namespace WAMTest1
                         {
                             // Speed is scaled by the actual frame time over the desired interval,
                             // so motion keeps the same pace at any frame rate. For example, at 25
-                            // fps the frame time is 40 ms, which against a 20 ms target doubles
-                            // the step to 4 pixels.
+                            // fps the frame time is 40 ms, which against the 36 ms
+                            // DesiredFrameInterval makes the 2-pixel step about 2.2 pixels.
                             Y -= m_ySpeed * ((1000f / FormMain.CurrentFrameRate) / DesiredFrameInterval);
                         }
                         break;
